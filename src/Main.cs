@@ -6,16 +6,12 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using eBorne.Settings;
 using eBorne.Outils;
-using eBorne.BddScan;
 using eBorne.Controls;
 using eBorne.WebService;
 using Microsoft.Win32;
-using Symbol.StandardForms;
 using Microsoft.WindowsCE.Forms;
 using Symbol.Barcode;
-using Symbol.ResourceCoordination;
 using CookComputing.XmlRpc;
 
 namespace eBorne
@@ -934,7 +930,7 @@ namespace eBorne
                 else if (type == Symbol.Barcode.DecoderTypes.EAN8)
                 {
                     if (cb.Length == 8)
-                        cb.Substring(0, 7);
+                        cb = cb.Substring(0, 7);
                     int pair = 0;
                     int impair = 0;
 
@@ -947,7 +943,8 @@ namespace eBorne
                             impair += cb.Substring(i, 1).ToInt();
                     }
 
-                    clef = (((10 - ((3 * impair + pair) % 10)) % 10)).ToString();
+                    // The 1st, 3rd, 5th and 7th digits (even indexes) weigh 3.
+                    clef = (((10 - ((3 * pair + impair) % 10)) % 10)).ToString();
                 }
 
                 if (PREF_CLI != "" && cb.StartsWith(PREF_CLI))
@@ -1136,8 +1133,8 @@ namespace eBorne
                                         int decim = 0;
                                         if (prixVolUKg.IndexOf('.') >= 0)
                                             decim = prixVolUKg.Length - prixVolUKg.IndexOf('.') - 1;
-                                        decimal prixUKg = Math.Round(Extends.ToDecimal(prix) / Extends.ToDecimal(prixVol), decim);
-                                        prixVolUKg = Extends.ToStr(prixUKg);
+                                        decimal prixUKgCalcule = Math.Round(Extends.ToDecimal(prix) / Extends.ToDecimal(prixVol), decim);
+                                        prixVolUKg = Extends.ToStr(prixUKgCalcule);
                                     }
 
                                     this.prixKgLabel.Text = prixVolUKg + suffixePrix + "/" + prixVolU;

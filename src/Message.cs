@@ -12,10 +12,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Data;
-using Symbol.StandardForms;
 using eBorne.WebService;
 using eBorne.Outils;
-using eBorne.WebService.Data;
 using eBorne.WebService.Interfaces;
 using System.Runtime.InteropServices;
 using System.IO;
@@ -309,7 +307,7 @@ namespace eBorne
                     {
                         // initialisation du reg 
                         RegistryKey root = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE");
-                        RegistryKey sk = root.CreateSubKey("MgPDA");
+                        RegistryKey sk = root.CreateSubKey("LanraTec");
                         sk.SetValue("id", deviceID);
                         sk.Close();
 
@@ -343,7 +341,7 @@ namespace eBorne
                 else
                 {
                     // suppression de la clé
-                    RegistryKey root = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("MgPDA");
+                    RegistryKey root = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE").CreateSubKey("LanraTec");
                     if (root.GetValue("id") != null)
                         root.DeleteValue("id");
                     root.Close();

@@ -13,7 +13,7 @@ namespace eBorne
             string fileTranslate = "";
             try
             {
-                if (File.Exists(Tools.getPathOfApp() + @"\Ressources\Lang.txt"))
+                if (File.Exists(Tools.getPathOfApp() + @"\Ressources\lang.txt"))
                 {
                     System.IO.StreamReader sr = new System.IO.StreamReader(Tools.getPathOfApp() + @"\Ressources\lang.txt", System.Text.Encoding.Default);
                     Type t = typeof(Translate);

@@ -67,9 +67,10 @@ namespace eBorne.Outils
 
         public static string getPathOfApp()
         {
-            // CodeBase is the full path of the running assembly, so the directory part is the
-            // folder that holds the executable, without a trailing backslash.
-            return Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // Location is the full path of the running assembly's file (CodeBase is a URI outside
+            // Windows CE), so the directory part is the folder that holds the executable, without
+            // a trailing separator.
+            return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         }
 
         /// <summary>
@@ -233,6 +234,11 @@ namespace eBorne.Outils
 
         public static void formToWMVersion(Form frm)
         {
+            // The device's full-screen kiosk window, as Main's designer makes it: no border, at
+            // the screen's top-left.
+            frm.FormBorderStyle = FormBorderStyle.None;
+            frm.StartPosition = FormStartPosition.Manual;
+            frm.Location = new System.Drawing.Point(0, 0);
         }
 
         /// <summary>

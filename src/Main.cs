@@ -1494,6 +1494,8 @@ namespace eBorne
                 }
             }
             Tools.ShowTaskBar();
+            // Outside Windows CE, Application.Exit raises Closing again: unhook first.
+            this.Closing -= new System.ComponentModel.CancelEventHandler(this.Main_Closing);
             Application.Exit();
 
         }

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using eBorne.Controls;
 using eBorne.WebService;
 using Xunit;
 
@@ -39,7 +40,7 @@ namespace eBorne.Tests
 
         public Kiosk(bool serverUp, params string[] settings)
         {
-            foreach (string f in new[] { "params.txt", "PARAM.TXT", "erreurs.txt", @"Ressources\lang.txt" })
+            foreach (string f in new[] { "params.txt", "PARAM.TXT", "erreurs.txt" })
                 File.Delete(Path.Combine(App, f));
             if (Directory.Exists(Path.Combine(App, "images")))
                 Directory.Delete(Path.Combine(App, "images"), true);
@@ -67,9 +68,18 @@ namespace eBorne.Tests
             }
 
             constantes.mainFrm = null;
+            constantes.settingsFrm = null;
             ui = new Thread(SingleInstance.Run);
             ui.Start();
-            Until(() => constantes.mainFrm != null && constantes.mainFrm.IsHandleCreated, "the main window");
+            try
+            {
+                Until(() => constantes.mainFrm != null && constantes.mainFrm.IsHandleCreated, "the main window");
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public Main Main { get { return constantes.mainFrm; } }
@@ -174,6 +184,24 @@ namespace eBorne.Tests
             Ui(() => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty }));
         }
 
+        /// <summary>The technician's way in: Enter and Up held, a tap on the picture.</summary>
+        public KeyPad OpenKeyPad()
+        {
+            Key("OnKeyDown", Keys.Enter);
+            Key("OnKeyDown", Keys.Up);
+            Click(Field<Control>(Main, "picture"));
+            Key("OnKeyUp", Keys.Up);
+            Key("OnKeyUp", Keys.Enter);
+            return Ui(() => Field<KeyPad>(Main, "keyPad"));
+        }
+
+        /// <summary>Taps the keypad's buttons, e.g. "1", "2", "Valider" or "Annuler".</summary>
+        public void Press(KeyPad pad, params string[] keys)
+        {
+            foreach (string key in keys)
+                Click(Ui(() => pad.Controls.Cast<Control>().Single(c => c.Text == key)));
+        }
+
         public bool Ended(int ms = 10000)
         {
             return ui.Join(ms);
@@ -181,12 +209,22 @@ namespace eBorne.Tests
 
         public void Dispose()
         {
-            if (ui.IsAlive)
+            // A close asked while the window still loads (a message box open in Main_Load) is
+            // lost, so ask again until the program ends.
+            for (int i = 0; i < 20 && !ui.Join(i == 0 ? 0 : 500); i++)
             {
-                CloseMessageBoxes();
-                Ui(() => Main.Close());
-                ui.Join(10000);
+                try
+                {
+                    CloseMessageBoxes();
+                    Ui(() => Main.Close());
+                }
+                catch (InvalidOperationException)
+                {
+                    // The window was closing already.
+                }
             }
+            if (ui.IsAlive)
+                Console.Error.WriteLine("the program did not end");
             if (server != null && !server.HasExited)
                 server.Kill();
             Directory.Delete(Data, true);

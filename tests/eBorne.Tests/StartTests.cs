@@ -26,20 +26,24 @@ namespace eBorne.Tests
         {
             string lang = Path.Combine(Kiosk.App, "Ressources", "lang.txt");
             string home = Translate.Main;
+            File.WriteAllText(lang, "Main=Bienvenue au magasin\n");
             try
             {
                 using (Kiosk kiosk = new Kiosk())
                 {
-                    File.WriteAllText(lang, "Main=Bienvenue au magasin\n");
-                    kiosk.Ui(() => kiosk.Main.Close());
+                    kiosk.Unlock();
+
+                    kiosk.WaitFor(() => kiosk.Text("accueilLabel") == "Bienvenue au magasin", "the translated home text");
                 }
-                using (Kiosk kiosk = new Kiosk())
-                {
-                }
+                string[] lines = File.ReadAllLines(lang);
+                Assert.Equal("Main=Bienvenue au magasin", lines[0]);
+                Assert.Contains("CardNotFound=Carte non trouvée", lines);
+                Assert.Single(lines, l => l.StartsWith("Main="));
             }
             finally
             {
                 Translate.Main = home;
+                File.Delete(lang);
             }
         }
 

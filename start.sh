@@ -3,7 +3,7 @@
 # sample data; the scanner stand-in reads scans from this terminal, one a line ("EAN13 4006381333931").
 set -e
 cd "$(dirname "$0")"
-port=${PORT:-8089}
+port=8089  # as in stubs/params.txt
 dotnet build src/eBorne.csproj -nologo -v q
 app=src/bin/Debug/net48
 [ -f $app/params.txt ] || cp stubs/params.txt $app/params.txt

@@ -85,6 +85,16 @@ namespace eBorne.WebService
             return IsOperationnel;
         }
 
+        /// <summary>
+        /// A new proxy of the given kind, pointed at the server.
+        /// </summary>
+        private static T Proxy<T>() where T : XmlRpcClientProtocol, new()
+        {
+            T proxy = new T();
+            proxy.Url = constantes.ADRESSE_MG;
+            return proxy;
+        }
+
         private static string encryptedPassword
         {
             get { return Tools.encodeMD5(password); }
@@ -92,9 +102,7 @@ namespace eBorne.WebService
 
         public static int getInitPda(string id, int module)
         {
-            initPda proxy = new initPda();
-            proxy.Url = constantes.ADRESSE_MG;
-            return proxy.InitPda(user, encryptedPassword, id, module);
+            return Proxy<initPda>().InitPda(user, encryptedPassword, id, module);
         }
 
         /// <summary>
@@ -102,8 +110,7 @@ namespace eBorne.WebService
         /// </summary>
         public static version getMGVersion(AsyncCallback callback, State state)
         {
-            version proxy = new version();
-            proxy.Url = constantes.ADRESSE_MG;
+            version proxy = Proxy<version>();
             proxy.BeginGetVersion(user, encryptedPassword, callback, state);
             return proxy;
         }
@@ -116,9 +123,7 @@ namespace eBorne.WebService
 
         public static byte[] getFile(string name)
         {
-            fileget proxy = new fileget();
-            proxy.Url = constantes.ADRESSE_MG;
-            return proxy.getFile(user, encryptedPassword, Tools.EncodeTo64(name));
+            return Proxy<fileget>().getFile(user, encryptedPassword, Tools.EncodeTo64(name));
         }
 
         /// <summary>
@@ -126,9 +131,7 @@ namespace eBorne.WebService
         /// </summary>
         public static FileInfo[] existFile(string pattern)
         {
-            fileExist proxy = new fileExist();
-            proxy.Url = constantes.ADRESSE_MG;
-            string reply = Tools.DecodeServeur(proxy.existFile(user, encryptedPassword, Tools.EncodeTo64(pattern), Tools.EncodeTo64("")));
+            string reply = Tools.DecodeServeur(Proxy<fileExist>().existFile(user, encryptedPassword, Tools.EncodeTo64(pattern), Tools.EncodeTo64("")));
             List<FileInfo> files = new List<FileInfo>();
             foreach (string line in reply.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
@@ -144,15 +147,12 @@ namespace eBorne.WebService
         /// </summary>
         public static int fileSendNow(string file, string text, int mode)
         {
-            fileSend proxy = new fileSend();
-            proxy.Url = constantes.ADRESSE_MG;
-            return proxy.FileSend(user, encryptedPassword, Tools.EncodeTo64(file), Tools.EncodeTo64(text), mode);
+            return Proxy<fileSend>().FileSend(user, encryptedPassword, Tools.EncodeTo64(file), Tools.EncodeTo64(text), mode);
         }
 
         public static methodHandle PrepareMethod(int timeout)
         {
-            methodHandle method = new methodHandle();
-            method.Url = constantes.ADRESSE_MG;
+            methodHandle method = Proxy<methodHandle>();
             method.Timeout = timeout;
             return method;
         }

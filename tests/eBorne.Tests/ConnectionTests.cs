@@ -39,8 +39,7 @@ namespace eBorne.Tests
         {
             using (Kiosk kiosk = new Kiosk())
             {
-                Message message = kiosk.Message();
-                kiosk.WaitFor(() => message.lb_Message.Text == "Licence non valide", "the licence answer");
+                Message message = kiosk.Refused();
 
                 Assert.Equal(Translate.CheckLicence, kiosk.Text("messageLabel"));
                 Assert.Equal("", constantes.id_serial);
@@ -52,8 +51,7 @@ namespace eBorne.Tests
         {
             using (Kiosk kiosk = new Kiosk())
             {
-                Message message = kiosk.Message();
-                kiosk.WaitFor(() => message.lb_Message.Text == "Licence non valide", "the licence answer");
+                Message message = kiosk.Refused();
                 kiosk.Ui(() =>
                 {
                     constantes.id_serial = "TEST-DEVICE";
@@ -67,8 +65,7 @@ namespace eBorne.Tests
             using (Kiosk kiosk = new Kiosk())
             using (HttpListener fake = ServeVersion("2.x"))
             {
-                Message message = kiosk.Message();
-                kiosk.WaitFor(() => message.lb_Message.Text == "Licence non valide", "the licence answer");
+                Message message = kiosk.Refused();
                 kiosk.Ui(() =>
                 {
                     constantes.id_serial = "TEST-DEVICE";

@@ -151,6 +151,14 @@ namespace eBorne.Tests
             });
         }
 
+        /// <summary>The Message window that Main_Load opened, once it tells the licence is refused.</summary>
+        public Message Refused()
+        {
+            Message message = Message();
+            WaitFor(() => message.lb_Message.Text == "Licence non valide", "the licence answer");
+            return message;
+        }
+
         /// <summary>
         /// Takes the program where an accepted licence leaves it: the stand-in refuses the licence,
         /// so, as ConnectTest_Method does once licence and version are accepted, this sets
@@ -158,8 +166,7 @@ namespace eBorne.Tests
         /// </summary>
         public void Unlock()
         {
-            Message message = Message();
-            WaitFor(() => message.lb_Message.Text == "Licence non valide", "the licence answer");
+            Message message = Refused();
             Ui(() =>
             {
                 constantes.id_serial = "TEST-DEVICE";

@@ -760,7 +760,9 @@ namespace eBorne
                     if (System.IO.File.Exists(Tools.getPathOfApp() + "\\Ressources\\fidelite.jpg"))
                     {
                         StreamReader reader = new StreamReader(Tools.getPathOfApp() + "\\Ressources\\fidelite.jpg");
-                        Bitmap bm = ScaleImage(new Bitmap(reader.BaseStream), picture.Width, picture.Height);
+                        Bitmap original = new Bitmap(reader.BaseStream);
+                        Bitmap bm = ScaleImage(original, picture.Width, picture.Height);
+                        original.Dispose();
                         picture.Image = bm;
                         reader.Close();
                     }
@@ -1009,6 +1011,7 @@ namespace eBorne
                         else
                         {
                             Tools.LogError(3, "Recherche client code à barre : '" + this.PREF_CLI + cb + "'. Message:" + ex.Message);
+                            formatWindow(WindowType.Accueil);
                         }
                     }
                 }
@@ -1315,7 +1318,10 @@ namespace eBorne
                 try
                 {
                     System.IO.Stream ms = new System.IO.MemoryStream(fileGet.EndGetFile(ar));
-                    Bitmap bmpScale = ScaleImage(new Bitmap(ms), imageWidth, imageHeight);
+                    Bitmap original = new Bitmap(ms);
+                    Bitmap bmpScale = ScaleImage(original, imageWidth, imageHeight);
+                    original.Dispose();
+                    ms.Close();
                     // Il faut utitliser Invoke pour inter-agir avec le process principal
                     this.Invoke(this.GetPhoto_Delegate, new object[] { bmpScale });
                 }
@@ -1366,8 +1372,9 @@ namespace eBorne
             int newHeight = (int)(image.Height * ratio);
 
             Bitmap newImage = new Bitmap(newWidth, newHeight);
-            Graphics.FromImage(newImage).DrawImage(image, new System.Drawing.Rectangle(0, 0, newWidth, newHeight),
-                new System.Drawing.Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+            using (Graphics g = Graphics.FromImage(newImage))
+                g.DrawImage(image, new System.Drawing.Rectangle(0, 0, newWidth, newHeight),
+                    new System.Drawing.Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
 
             Bitmap destination = new Bitmap(newImage);
 
@@ -1606,8 +1613,6 @@ namespace eBorne
             this.needToReloadImages = false;
             reloadingImages = true;
 
-            Server.FileInfo[] imagesNew = eBorne.WebService.Server.existFile(eBorne.WebService.Server.DossierImages + "\\*.JPG");
-
             // Vérification d'existence du folder picture
             if (!Directory.Exists(Tools.getPathOfApp() + "\\images"))
             {
@@ -1622,6 +1627,8 @@ namespace eBorne
 
             try
             {
+                Server.FileInfo[] imagesNew = eBorne.WebService.Server.existFile(eBorne.WebService.Server.DossierImages + "\\*.JPG");
+
                 // Récupère la liste des images
                 DirectoryInfo dinfo = new DirectoryInfo(Tools.getPathOfApp() + "\\images");
                 FileInfo[] imagesTabTmp = dinfo.GetFiles();
@@ -1716,6 +1723,8 @@ namespace eBorne
                         {
                             StreamReader reader = new StreamReader(Tools.getPathOfApp() + "\\images\\" + this.imagesAccueil[imageToShowed]);
                             Bitmap bm = new Bitmap(reader.BaseStream);
+                            if (this.picture.Image != null)
+                                this.picture.Image.Dispose();
                             this.picture.Image = bm;
                             reader.Close();
                             this.picture.Refresh();

@@ -10,7 +10,7 @@ namespace eBorne
         public static void LoadTraduction ()
         {
             // Charge la traduction si un fichier :
-            string fileTranslate = "";
+            string fileTranslate = ";";
             try
             {
                 if (File.Exists(Tools.getPathOfApp() + @"\Ressources\lang.txt"))
@@ -48,7 +48,7 @@ namespace eBorne
                 for (int i1 = 0; i1 < fields.Length; i1++)
                 {
                     
-                    if (fileTranslate.IndexOf(fields[i1].Name + ';') == -1)
+                    if (fileTranslate.IndexOf(';' + fields[i1].Name + ';') == -1)
                     {
                         String val = (String)fields[i1].GetValue(null);
                         sw.WriteLine(fields[i1].Name + '=' + val);

@@ -154,10 +154,12 @@ namespace eBorne.Controls
                 switch (command)
                 {
                     case 10: // Annuler
-                        onCancel();
+                        if (onCancel != null)
+                            onCancel();
                         return;
                     case 11: // Valider
-                        onValid();
+                        if (onValid != null)
+                            onValid();
                         return;
                     default:
                         this.value +=

@@ -136,9 +136,8 @@ namespace eBorne.Outils
 
         public static string DecodeFrom64(byte[] encodedData)
         {
-            // Reads the bytes as UTF-16 little-endian but stops one byte before the end, so the
-            // final byte is never part of the decoded text.
-            string returnValue = Encoding.Unicode.GetString(encodedData, 0, encodedData.Length - 1);
+            // Reads the bytes as UTF-16 little-endian.
+            string returnValue = Encoding.Unicode.GetString(encodedData, 0, encodedData.Length);
             return returnValue;
         }
 
@@ -193,8 +192,10 @@ namespace eBorne.Outils
                 { r2[j] = myArray[i, j]; }
                 Tableau.Rows.Add(r2);
             }
-            Tableau.Select("", colonne);
-            return Tableau;
+            DataTable trie = Tableau.Clone();
+            foreach (DataRow r in Tableau.Select("", colonne))
+                trie.ImportRow(r);
+            return trie;
         }
 
         public static StreamReader openFile(string nomLocal)

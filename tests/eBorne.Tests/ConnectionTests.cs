@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Drawing;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using eBorne.WebService;
+using eBorne.WebService.Interfaces;
 using Xunit;
 
 namespace eBorne.Tests
@@ -86,7 +88,9 @@ namespace eBorne.Tests
             field.SetValue(message, Server.getMGVersion(message.ConnectTest_Callback, new State()));
         }
 
-        /// <summary>An XML-RPC server on 127.0.0.1 that answers every call with the given version.</summary>
+        static string lastRequest;
+
+        /// <summary>An XML-RPC server on 127.0.0.1 that answers one call with the given version.</summary>
         static HttpListener ServeVersion(string version)
         {
             HttpListener listener = new HttpListener();
@@ -95,6 +99,7 @@ namespace eBorne.Tests
             new Thread(() =>
             {
                 HttpListenerContext context = listener.GetContext();
+                lastRequest = new StreamReader(context.Request.InputStream).ReadToEnd();
                 byte[] reply = Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><methodResponse><params><param><value><string>" + version
                     + "</string></value></param></params></methodResponse>");
                 context.Response.ContentType = "text/xml";
@@ -102,6 +107,23 @@ namespace eBorne.Tests
                 context.Response.Close();
             }) { IsBackground = true }.Start();
             return listener;
+        }
+
+        [Fact]
+        public void OrdersAreListedWithTheFilterGiven()
+        {
+            using (HttpListener fake = ServeVersion("1"))
+            {
+                piecelist proxy = new piecelist { Url = fake.Prefixes.Single() };
+                Assert.ThrowsAny<Exception>(() => proxy.getListCde("borne", "", new byte[0], new byte[0], "ETAT=1", new byte[0]));
+                Assert.Contains("ETAT=1", lastRequest);
+            }
+            using (HttpListener fake = ServeVersion("1"))
+            {
+                piecelist proxy = new piecelist { Url = fake.Prefixes.Single() };
+                proxy.EndListCde(proxy.BeginListCde("borne", "", new byte[0], new byte[0], "ETAT=2", new byte[0], null, null));
+                Assert.Contains("ETAT=2", lastRequest);
+            }
         }
 
         [Fact]
@@ -135,6 +157,13 @@ namespace eBorne.Tests
                 kiosk.Unlock();
                 kiosk.WaitFor(() => Kiosk.Field<int>(kiosk.Main, "lastImageShowed") == 0, "the first image");
                 kiosk.WaitFor(() => Kiosk.Field<int>(kiosk.Main, "lastImageShowed") == 1, "the second image");
+
+                // Each slide releases the one before it.
+                PictureBox picture = Kiosk.Field<PictureBox>(kiosk.Main, "picture");
+                Image shown = null;
+                kiosk.WaitFor(() => (shown = picture.Image) != null && Kiosk.Call(kiosk.Main, "timerImages_Tick", null, EventArgs.Empty) == null, "a slide");
+                Assert.Throws<ArgumentException>(() => shown.Width);
+
                 Assert.Equal(new[] { "ACCUEIL1.JPG", "ACCUEIL2.JPG" }, Directory.GetFiles(images).Select(Path.GetFileName).OrderBy(f => f));
 
                 File.Delete(Path.Combine(kiosk.Data, "IMAGES", "ACCUEIL2.JPG"));
@@ -143,6 +172,16 @@ namespace eBorne.Tests
                 long size = new FileInfo(Path.Combine(kiosk.Data, "IMAGES", "ACCUEIL1.JPG")).Length;
                 kiosk.WaitFor(() => !File.Exists(Path.Combine(images, "ACCUEIL2.JPG")), "the removed image to go");
                 Assert.Equal(size, new FileInfo(Path.Combine(images, "ACCUEIL1.JPG")).Length);
+
+                // A listing that fails ends the reload, so the next one runs.
+                Assert.False(kiosk.Ui(() =>
+                {
+                    string address = constantes.ADRESSE_MG;
+                    constantes.ADRESSE_MG = "http://127.0.0.1:1/";
+                    Kiosk.Call(kiosk.Main, "timerReloadImages_Tick", null, EventArgs.Empty);
+                    constantes.ADRESSE_MG = address;
+                    return Kiosk.Field<bool>(kiosk.Main, "reloadingImages");
+                }));
             }
         }
 

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using eBorne.Controls;
 using eBorne.WebService;
 using Microsoft.Win32;
 using Xunit;
@@ -30,6 +31,10 @@ namespace eBorne.Tests
                 kiosk.Press(pad, "Annuler");
                 Assert.Null(kiosk.Ui(() => Kiosk.Field<object>(kiosk.Main, "keyPad")));
                 Assert.True(kiosk.Ui(() => Kiosk.Field<bool>(kiosk.Main, "isReading")));
+
+                // A keypad that nothing listens to ignores Annuler and Valider.
+                KeyPad alone = kiosk.Ui(() => { KeyPad p = new KeyPad(); p.FormatControl(); return p; });
+                kiosk.Press(alone, "Annuler", "Valider");
 
                 kiosk.OpenKeyPad();
                 kiosk.WaitFor(() => Kiosk.Field<object>(kiosk.Main, "keyPad") == null, "the keypad to go", 12000);

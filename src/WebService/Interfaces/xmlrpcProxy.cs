@@ -139,7 +139,7 @@ namespace eBorne.WebService.Interfaces
         /// <param name="xml">true</param>
         /// <returns>La structure des étiquettes BrideZa</returns>
         [XmlRpcMethod("mg.labels")]
-        Boolean mgLabels(String user, String encryptedPassword, Boolean xml);
+        XmlRpcStruct mgLabels(String user, String encryptedPassword, Boolean xml);
 
         /// <summary>
         /// appel de la methode article.read
@@ -279,12 +279,12 @@ namespace eBorne.WebService.Interfaces
         [XmlRpcMethod("piece.list")]
         public byte[] getListCde(String user, String encryptedPassword, byte[] parametres, byte[] typePiece, String filtre, byte[] type)
         {
-            return (byte[])Invoke("getListCde", new Object[] { user, encryptedPassword, parametres, typePiece, "", type });
+            return (byte[])Invoke("getListCde", new Object[] { user, encryptedPassword, parametres, typePiece, filtre, type });
         }
 
         public IAsyncResult BeginListCde(String user, String encryptedPassword, byte[] parametres, byte[] typePiece, String filtre, byte[] type, AsyncCallback callback, Object state)
         {
-            return BeginInvoke("getListCde", new Object[] { user, encryptedPassword, parametres, typePiece, "", type }, this, callback, state);
+            return BeginInvoke("getListCde", new Object[] { user, encryptedPassword, parametres, typePiece, filtre, type }, this, callback, state);
         }
 
         public byte[] EndListCde(IAsyncResult asr)

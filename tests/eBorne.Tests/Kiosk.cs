@@ -188,12 +188,12 @@ namespace eBorne.Tests
 
         public void Key(string method, Keys key)
         {
-            Ui(() => typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Main, new object[] { new KeyEventArgs(key) }));
+            Ui(() => Call(Main, method, new KeyEventArgs(key)));
         }
 
         public void Click(Control control)
         {
-            Ui(() => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty }));
+            Ui(() => Call(control, "OnClick", EventArgs.Empty));
         }
 
         /// <summary>The technician's way in: Enter and Up held, a tap on the picture.</summary>

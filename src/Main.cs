@@ -843,28 +843,28 @@ namespace eBorne
                         line = reader.ReadLine();
                         if (line != null)
                         {
-                            Char manipulator = ';';
+                            Char separateur = ';';
                             if (line.Contains('\t'))
-                                manipulator = '\t';
+                                separateur = '\t';
                             if (line.StartsWith("PREF_CLI="))
                             {
                                 int debut = ("PREF_CLI=").Length;
-                                PREF_CLI = line.Substring(debut, line.IndexOf(manipulator) - debut);
+                                PREF_CLI = line.Substring(debut, line.IndexOf(separateur) - debut);
                             }
                             else if (line.StartsWith("ARRO_TYP="))
                             {
                                 int debut = ("ARRO_TYP=").Length;
-                                ARRO_TYP = Extends.ToInt(line.Substring(debut, line.IndexOf(manipulator) - debut));
+                                ARRO_TYP = Extends.ToInt(line.Substring(debut, line.IndexOf(separateur) - debut));
                             }
                             else if (line.StartsWith("PRIU_BAS="))
                             {
                                 int debut = ("PRIU_BAS=").Length;
-                                PRIU_BAS = Extends.ToInt(line.Substring(debut, line.IndexOf(manipulator) - debut));
+                                PRIU_BAS = Extends.ToInt(line.Substring(debut, line.IndexOf(separateur) - debut));
                             }
                             else if (line.StartsWith("MT_POINT="))
                             {
                                 int debut = ("MT_POINT=").Length;
-                                MT_POINT = Extends.ToDecimal(line.Substring(debut, line.IndexOf(manipulator) - debut));
+                                MT_POINT = Extends.ToDecimal(line.Substring(debut, line.IndexOf(separateur) - debut));
                             }
                         }
                     }                    
@@ -971,15 +971,15 @@ namespace eBorne
                         bool trouve = false;
                         for (int i=1;i<lignes.Length;i++)
                         {
-                            string j = lignes[i].Trim().PadRight(fields.Length, ' ');
+                            string ligne = lignes[i].Trim().PadRight(fields.Length, ' ');
                             int cptChamps = 0;
 
-                            string refClient = j.Substring(cptChamps, 20).Trim(); cptChamps += 20;
-                            string nomClient = j.Substring(cptChamps, 35).Trim(); cptChamps += 35;
+                            string refClient = ligne.Substring(cptChamps, 20).Trim(); cptChamps += 20;
+                            string nomClient = ligne.Substring(cptChamps, 35).Trim(); cptChamps += 35;
                             if (refClient == cbClient + clef || refClient == cbClient)
                             {
                                 this.desiLabel.Text = Translate.Hello + "\r\n" + nomClient + "\r\n\r\n" + Translate.YourCardContain;
-                                this.prixLabel.Text = j.Substring(cptChamps, 11).Trim(); 
+                                this.prixLabel.Text = ligne.Substring(cptChamps, 11).Trim(); 
                                 if(MT_POINT != 0)
                                     this.prixLabel.Text += ' ' + Translate.Points;
                                 else
@@ -1080,9 +1080,9 @@ namespace eBorne
                         string refCheck = "";
                         for (int i = 1; i < lignes.Length; i++)
                         {
-                            string j = lignes[i].Trim().PadRight(fields.Length, ' ');
+                            string ligne = lignes[i].Trim().PadRight(fields.Length, ' ');
                             int cptChamps = 0;
-                            refCheck = j.Substring(cptChamps, champCb.Length).Trim(); cptChamps += champCb.Length;
+                            refCheck = ligne.Substring(cptChamps, champCb.Length).Trim(); cptChamps += champCb.Length;
 
                             bool Found = false;
                         
@@ -1099,14 +1099,14 @@ namespace eBorne
                                     Found = true;
                             }
                             if (Found) {
-                                this.refLabel.Text = j.Substring(cptChamps, champRef.Length).Trim(); cptChamps += champRef.Length;
+                                this.refLabel.Text = ligne.Substring(cptChamps, champRef.Length).Trim(); cptChamps += champRef.Length;
 
                                 // Visible en vente comptoir
-                                if (j.Substring(cptChamps, champVisible.Length).Trim().ToUpper() == "NON")
+                                if (ligne.Substring(cptChamps, champVisible.Length).Trim().ToUpper() == "NON")
                                     break;
                                 cptChamps += champVisible.Length;
 
-                                string designation = j.Substring(cptChamps, 50).Trim(); 
+                                string designation = ligne.Substring(cptChamps, 50).Trim(); 
                                 int pos = designation.IndexOf(" (");
                                 int posClef = designation.IndexOf(")");
                                 if (pos >= 0 && posClef > pos)
@@ -1116,18 +1116,18 @@ namespace eBorne
                                     return;
                                 }
                                 this.desiLabel.Text = designation; cptChamps += 50;
-                                string prix = j.Substring(cptChamps, 9).Trim(); 
+                                string prix = ligne.Substring(cptChamps, 9).Trim(); 
                                 this.prixLabel.Text = prix + suffixePrix; cptChamps += 9;
-                                decimal prixOri = Extends.ToDecimal(j.Substring(cptChamps, 10).Trim());
+                                decimal prixOri = Extends.ToDecimal(ligne.Substring(cptChamps, 10).Trim());
                                 cptChamps += 10;
                                 if (prixOri != Extends.ToDecimal(prix))
                                     this.prixOriLabel.Text = Translate.PriceBefore + " " + prixOri + suffixePrix;
                                 else
                                     this.prixOriLabel.Text = "";
 
-                                string prixVol = j.Substring(cptChamps, 8).Trim(); cptChamps += 8;
-                                string prixVolU = j.Substring(cptChamps, 9).Trim(); cptChamps += 9;
-                                string prixVolUKg = j.Substring(cptChamps, 9).Trim();
+                                string prixVol = ligne.Substring(cptChamps, 8).Trim(); cptChamps += 8;
+                                string prixVolU = ligne.Substring(cptChamps, 9).Trim(); cptChamps += 9;
+                                string prixVolUKg = ligne.Substring(cptChamps, 9).Trim();
                                 if (prixVolU != "" && Extends.ToDecimal(prixVolUKg) != 0)
                                 {
                                     if (Extends.ToDecimal(prix) != prixOri)
@@ -1146,7 +1146,7 @@ namespace eBorne
                                     this.prixKgLabel.Text = "";
                                 cptChamps += 9;
 
-                                string stock = j.Substring(cptChamps, 9).Trim(); cptChamps += 9;
+                                string stock = ligne.Substring(cptChamps, 9).Trim(); cptChamps += 9;
 
                                 if (Server.Stock && stock != "")
                                 {
@@ -1159,11 +1159,11 @@ namespace eBorne
 
                                 this.promoLabel.Text = "";
                                 if (Extends.ToDecimal(prix) != prixOri)
-                                    this.promoLabel.Text = j.Substring(cptChamps, promo.Length).Trim();
+                                    this.promoLabel.Text = ligne.Substring(cptChamps, promo.Length).Trim();
                                 cptChamps += promo.Length;
                                 if (this.promoLabel.Text == "")
-                                    this.promoLabel.Text = j.Substring(cptChamps, info.Length).Trim(); cptChamps += info.Length;
-                                photo = j.Substring(cptChamps, photoBdd.Length).Trim(); cptChamps += photoBdd.Length;
+                                    this.promoLabel.Text = ligne.Substring(cptChamps, info.Length).Trim(); cptChamps += info.Length;
+                                photo = ligne.Substring(cptChamps, photoBdd.Length).Trim(); cptChamps += photoBdd.Length;
 
                                 if (photo != "")
                                     chargePhotoAsync = true;
@@ -1194,15 +1194,15 @@ namespace eBorne
                                         int  cptChamps = 0;
                                         string ligneInfo = lignes[1];
 
-                                        int manip= ligneInfo.IndexOf(';');
-                                        if (manip >= 0)
+                                        int posSeparateur = ligneInfo.IndexOf(';');
+                                        if (posSeparateur >= 0)
                                         {
-                                            cptChamps += manip + 1;
-                                            ligneInfo = ligneInfo.Substring(manip + 1);
+                                            cptChamps += posSeparateur + 1;
+                                            ligneInfo = ligneInfo.Substring(posSeparateur + 1);
                                         }
-                                        manip = ligneInfo.IndexOf(';');
-                                        if (manip >= 0)
-                                            cptChamps += manip + 1;
+                                        posSeparateur = ligneInfo.IndexOf(';');
+                                        if (posSeparateur >= 0)
+                                            cptChamps += posSeparateur + 1;
 
                                         // Pas besoin de récup d'autres champs
                                         if (cptChamps > 0)

@@ -542,7 +542,7 @@ namespace eBorne
             // start and the call is repeated. Other errors throw.
             while (rc == false)
             {
-                if (KernelIoControl(IOCTL_HAL_GET_DEVICEID, IntPtr.Zero, 0, outbuff, (int)i, ref outsize))
+                if (KernelIoControl(IOCTL_HAL_GET_DEVICEID, IntPtr.Zero, 0, outbuff, i, ref outsize))
                 {
                     rc = true;
                 }
@@ -551,10 +551,10 @@ namespace eBorne
                     int error = Marshal.GetLastWin32Error();
                     switch (error)
                     {
-                        case (int)ERROR_NOT_SUPPORTED:
+                        case ERROR_NOT_SUPPORTED:
                             throw new NotSupportedException("IOCTL_HAL_GET_DEVICEID is not supported on this device",
                                 new Win32Exception(error));
-                        case (int)ERROR_INSUFFICIENT_BUFFER:
+                        case ERROR_INSUFFICIENT_BUFFER:
                             i = BitConverter.ToInt32(outbuff, 0);
                             outbuff = new byte[i];
                             temp = BitConverter.GetBytes(i);

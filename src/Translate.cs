@@ -26,7 +26,7 @@ namespace eBorne
                             System.Reflection.FieldInfo field = t.GetField(line.Substring(0, i));
                             if (field != null)
                             {
-                                field.SetValue(field, line.Substring(i + 1));
+                                field.SetValue(null, line.Substring(i + 1));
                                 fileTranslate += field.Name + ';'; 
                             }
                         }

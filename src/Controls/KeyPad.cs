@@ -127,8 +127,8 @@ namespace eBorne.Controls
                 b.BackColor = this.zeroButton.BackColor;
                 b.Font = this.zeroButton.Font;
                 b.ForeColor = this.zeroButton.ForeColor;
-                b.Left = ((i % 3)) * w;
-                b.Top = ((int)Math.Floor((double)i / 3) + 1) * h;
+                b.Left = (i % 3) * w;
+                b.Top = (i / 3 + 1) * h;
                 b.Height = h;
                 b.Width = w;
                 b.Click += new EventHandler(this.keyButton_Click);
@@ -162,8 +162,7 @@ namespace eBorne.Controls
                             onValid();
                         return;
                     default:
-                        this.value +=
-                            ((int)((Button)sender).Tag).ToString();
+                        this.value += command.ToString();
                         this.valueLabel.Text = this.valueLabel.Text + "*";
                         if (onTouch != null)
                             onTouch();

@@ -111,34 +111,28 @@ namespace eBorne.Outils
                 {
                     // Each of the 16 hash bytes becomes two lowercase hex digits, so a non-empty
                     // input always yields 32 characters, e.g. byte 10 gives "0a".
-                    s.Append(b.ToString("x2").ToLower());
+                    s.Append(b.ToString("x2"));
                 }
-                string password = s.ToString();
-
-                return password;
+                return s.ToString();
             }
         }
 
         public static byte[] EncodeTo64(string toEncode)
         {
-            Encoding cS = Encoding.ASCII;
             // Returns the ASCII bytes of the text; the ASCII encoding replaces characters outside
             // that range with '?'.
-            byte[] encode = cS.GetBytes(toEncode);
-            return encode;
+            return Encoding.ASCII.GetBytes(toEncode);
         }
 
         public static byte[] EncodeTo64UTF8(string toEncode)
         {            
-            byte[] encode = System.Text.Encoding.UTF8.GetBytes(toEncode);
-            return encode;
+            return Encoding.UTF8.GetBytes(toEncode);
         }
 
         public static string DecodeFrom64(byte[] encodedData)
         {
             // Reads the bytes as UTF-16 little-endian.
-            string returnValue = Encoding.Unicode.GetString(encodedData, 0, encodedData.Length);
-            return returnValue;
+            return Encoding.Unicode.GetString(encodedData, 0, encodedData.Length);
         }
 
         public static string DecodeServeur(byte[] retourServeur)
@@ -146,8 +140,7 @@ namespace eBorne.Outils
             // Re-encodes the bytes from code page 0 to UTF-8 and decodes those, so the returned
             // text is what code page 0 would read from the input.
             byte[] retourConvert = Encoding.Convert(Encoding.GetEncoding(0), Encoding.UTF8, retourServeur);
-            string resultat = Encoding.UTF8.GetString(retourConvert, 0, retourConvert.Length);
-            return resultat;
+            return Encoding.UTF8.GetString(retourConvert, 0, retourConvert.Length);
         }
 
         public static string EncodeServeur(string value)
@@ -155,8 +148,7 @@ namespace eBorne.Outils
             // The text is first reduced to ASCII, so any accented character reaches the conversion
             // as '?'.
             byte[] retourConvert = Encoding.Convert(Encoding.GetEncoding(0), Encoding.UTF8, Encoding.ASCII.GetBytes(value));
-            string resultat = Encoding.UTF8.GetString(retourConvert, 0, retourConvert.Length);
-            return resultat;
+            return Encoding.UTF8.GetString(retourConvert, 0, retourConvert.Length);
         }
     #endregion
 
@@ -267,8 +259,8 @@ namespace eBorne.Outils
             // empty string rather than an exception.
             return "";
         }
-    }
         #endregion
+    }
 
 
 }

@@ -1419,6 +1419,8 @@ namespace eBorne
             this.Controls.Remove(keyPad);
             keyPad.Dispose();
             this.keyPad = null;
+            // Under Mono the focus stays with the disposed keypad's key: take it back to get the keys.
+            this.Focus();
 
             if (this.isReaderInitiated)
             {
@@ -1537,6 +1539,8 @@ namespace eBorne
                 this.Controls.Remove(keyPad);
                 keyPad.Dispose();
                 this.keyPad = null;
+                // Under Mono the focus stays with the disposed keypad's key: take it back to get the keys.
+                this.Focus();
             }
             if (isReaderInitiated)
             {

@@ -28,9 +28,12 @@ namespace eBorne.Tests
                 Assert.Equal("", kiosk.Ui(() => pad.valueLabel.Text));
                 Assert.Same(pad, kiosk.Ui(() => Kiosk.Field<object>(kiosk.Main, "keyPad")));
 
+                // A tapped key holds the focus; once the keypad goes, the window must take the keys back.
+                kiosk.Ui(() => pad.Controls.Cast<Control>().Single(c => c.Text == "1").Focus());
                 kiosk.Press(pad, "Annuler");
                 Assert.Null(kiosk.Ui(() => Kiosk.Field<object>(kiosk.Main, "keyPad")));
                 Assert.True(kiosk.Ui(() => Kiosk.Field<bool>(kiosk.Main, "isReading")));
+                Assert.True(kiosk.Ui(() => kiosk.Main.Focused));
 
                 // A keypad that nothing listens to ignores Annuler and Valider.
                 KeyPad alone = kiosk.Ui(() => { KeyPad p = new KeyPad(); p.FormatControl(); return p; });
